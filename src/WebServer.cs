@@ -1,0 +1,5 @@
+using Unity.Netcode;
+
+public class WebServer : NetworkBehaviour
+{
+}
