@@ -85,6 +85,7 @@ namespace UnityEngine
                 // A RectTransform takes the Transform's place, as in Unity.
                 components.Remove(transform);
                 t.parent = transform.parent;
+                transform.parent = null;
                 transform = t;
             }
             components.Add(c);

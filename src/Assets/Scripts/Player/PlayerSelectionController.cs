@@ -112,6 +112,7 @@ public class PlayerSelectionController : NetworkBehaviour
 
             mouseStartPosition = Input.mousePosition;
             selectionBox.sizeDelta = Vector2.zero;
+            bounds = new Bounds();
             selectionBox.gameObject.SetActive(false);
         }
     }

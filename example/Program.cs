@@ -1,0 +1,10 @@
+// The start: builds the scene, starts the host, then reads the devices from standard input, a command a line.
+using System;
+using System.Globalization;
+
+CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+Example.Start();
+Console.WriteLine("Ready. " + Example.Help);
+string line;
+while ((line = Console.ReadLine()) != null)
+    Example.Do(line);
