@@ -128,12 +128,12 @@ public class PlayerSelectionController : NetworkBehaviour
                 hitPoint = hit.point;
             }
 
-            formations.MoveInFormation(hit.point);
-
             foreach (Unit unit in selectedUnits)
             {
                 unit.aMoveInProgress = false;
             }
+
+            formations.MoveInFormation(hit.point);
         }
     }
 

@@ -110,7 +110,7 @@ public class Unit : NetworkBehaviour
             {
                 //move unit to input position
                 distance = Vector3.Distance(transform.position, agent.destination);
-                if (agent.isStopped && distance > 0.001f)
+                if (agent.isStopped && distance > 0.001f && !aMoveInProgress)
                 {
                     MoveUnitServerRpc(destination);
                 }
