@@ -7,4 +7,7 @@ Example.Start();
 Console.WriteLine("Ready. " + Example.Help);
 string line;
 while ((line = Console.ReadLine()) != null)
-    Example.Do(line);
+{
+    try { Example.Do(line); }
+    catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine(Example.Help); }
+}
