@@ -63,11 +63,12 @@ public class FormationsController : MonoBehaviour
 
         Vector3 drag = point - startPoint;
         Vector3 across = drag.magnitude > 0.1f ? new Vector3(drag.z, 0f, -drag.x).normalized : Vector3.right;
+        Quaternion facing = Quaternion.LookRotation(drag);
 
         for (int i = 0; i < markers.Count; i++)
         {
             markers[i].transform.position = startPoint + across * ((i - (markers.Count - 1) / 2f) * spacing);
-            markers[i].transform.rotation = Quaternion.LookRotation(drag);
+            markers[i].transform.rotation = facing;
         }
     }
 

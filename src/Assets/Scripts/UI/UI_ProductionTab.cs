@@ -87,8 +87,6 @@ public class UI_ProductionTab : MonoBehaviour
     // The ready structure was placed: the tab is free to build again
     public void BuildingPlaced(int index)
     {
-        if (current == null) { return; }
-
         current.status.text = "";
         current = null;
         ready = false;
