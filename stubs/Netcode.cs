@@ -2,6 +2,7 @@
 // Unity.Collections type it sends. An Rpc method is simply called: the host is both server and client.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Unity.Netcode
@@ -14,6 +15,7 @@ namespace Unity.Netcode
         public bool IsHost { get; private set; }
         public bool IsConnectedClient { get; private set; }
         public ulong LocalClientId => 0;
+        public const ulong ServerClientId = 0;
 
         void Awake() => Singleton = this;
 
@@ -33,6 +35,9 @@ namespace Unity.Netcode
     {
         public readonly Dictionary<ulong, NetworkObject> SpawnedObjects = new Dictionary<ulong, NetworkObject>();
         internal ulong lastId;
+
+        public NetworkObject GetPlayerNetworkObject(ulong clientId) =>
+            SpawnedObjects.Values.FirstOrDefault(o => o.IsPlayerObject && o.OwnerClientId == clientId);
     }
 
     public class NetworkObject : MonoBehaviour
@@ -41,6 +46,7 @@ namespace Unity.Netcode
         public ulong OwnerClientId { get; private set; }
         public bool IsSpawned { get; private set; }
         public bool IsPlayerObject { get; private set; }
+        public bool IsLocalPlayer => IsPlayerObject && OwnerClientId == NetworkManager.Singleton.LocalClientId;
 
         public void Spawn()
         {
@@ -71,7 +77,7 @@ namespace Unity.Netcode
         public ulong NetworkObjectId => NetworkObject.NetworkObjectId;
         public ulong OwnerClientId => NetworkObject.OwnerClientId;
         public bool IsHost => NetworkManager.Singleton != null && NetworkManager.Singleton.IsHost;
-        public bool IsLocalPlayer => NetworkObject.IsPlayerObject && OwnerClientId == NetworkManager.Singleton.LocalClientId;
+        public bool IsLocalPlayer => NetworkObject.IsLocalPlayer;
     }
 
     public class NetworkVariable<T>
@@ -82,6 +88,9 @@ namespace Unity.Netcode
 
     public class ServerRpcAttribute : Attribute { public bool RequireOwnership = true; }
     public class ClientRpcAttribute : Attribute { }
+    // The sender is the host's own client: a ServerRpc called in this process comes from the server.
+    public struct ServerRpcParams { public ServerRpcReceiveParams Receive; }
+    public struct ServerRpcReceiveParams { public ulong SenderClientId; }
     public struct ClientRpcParams { public ClientRpcSendParams Send; }
     public struct ClientRpcSendParams { public IReadOnlyList<ulong> TargetClientIds; }
 }

@@ -21,6 +21,9 @@ public class PlayerJobTests
         Assert.All(own, u => Assert.Equal(Color.blue, Play.Colour(u)));
         Assert.All(Play.Own<Unit>(false), u => Assert.Equal(Color.white, Play.Colour(u)));
         Assert.Single(PlayerSelectionController.instance.avaliableBuildings);
+
+        Rpcs.SpawnUnit("Tank", Player.instance.playerHwid.Value, Vector3.zero, Quaternion.identity, 0);
+        Assert.Equal(6, Object.FindObjectsOfType<Unit>().Length);
     }
 
     [Fact]

@@ -28,8 +28,10 @@ public class Rpcs : NetworkBehaviour
 		instance.SpawnUnitServerRpc(prefabName, assignedHwid, position, rotation, clientid);
 	}
 	[ServerRpc(RequireOwnership = false)]
-	private void SpawnUnitServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, ulong clientid)
+	private void SpawnUnitServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, ulong clientid, ServerRpcParams rpcParams = default)
 	{
+		if(Resources.Load("Units/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+			return;
 		GameObject obj = Instantiate(Resources.Load("Units/" + prefabName), position, rotation) as GameObject;
 		obj.GetComponent<NavMeshAgent>().Warp(position);
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
@@ -91,8 +93,10 @@ public class Rpcs : NetworkBehaviour
 		instance.SpawnBuildingServerRpc(prefabName, assignedHwid, position, rotation, enableAnimator);
 	}
 	[ServerRpc(RequireOwnership = false)]
-	private void SpawnBuildingServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, bool enableAnimator)
+	private void SpawnBuildingServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, bool enableAnimator, ServerRpcParams rpcParams = default)
 	{
+		if(Resources.Load("Buildings/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+			return;
 		GameObject obj = Instantiate(Resources.Load("Buildings/" + prefabName), position, rotation) as GameObject;
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
 		if(!nwObj.IsSpawned)
@@ -145,8 +149,10 @@ public class Rpcs : NetworkBehaviour
 		instance.SpawnOtherServerRpc(prefabName, assignedHwid, position, rotation, color, playBackwardsAnimation);
 	}
 	[ServerRpc(RequireOwnership = false)]
-	private void SpawnOtherServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, Color32 color, bool playBackwardsAnimation)
+	private void SpawnOtherServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, Color32 color, bool playBackwardsAnimation, ServerRpcParams rpcParams = default)
 	{
+		if(Resources.Load("Other/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+			return;
 		GameObject obj = Instantiate(Resources.Load("Other/" + prefabName)) as GameObject;
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
 		if(!nwObj.IsSpawned)
@@ -262,9 +268,17 @@ public class Rpcs : NetworkBehaviour
 		instance.DespawnObjectServerRpc(networkid);
 	}
 	[ServerRpc(RequireOwnership = false)]
-	private void DespawnObjectServerRpc(ulong networkid)
+	private void DespawnObjectServerRpc(ulong networkid, ServerRpcParams rpcParams = default)
 	{
-		NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid].Despawn();
+		if(NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid].OwnerClientId == rpcParams.Receive.SenderClientId)
+			NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid].Despawn();
+	}
+
+	// The server spawns for anyone, a client only for itself
+	private bool IsOwnRequest(string assignedHwid, ServerRpcParams rpcParams)
+	{
+		ulong sender = rpcParams.Receive.SenderClientId;
+		return sender == NetworkManager.ServerClientId || NetworkManager.Singleton.SpawnManager.GetPlayerNetworkObject(sender).GetComponent<Player>().playerHwid.Value == assignedHwid;
 	}
 	
 }
