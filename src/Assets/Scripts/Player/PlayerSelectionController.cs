@@ -133,7 +133,7 @@ public class PlayerSelectionController : NetworkBehaviour
                 unit.aMoveInProgress = false;
             }
 
-            formations.MoveInFormation(hit.point);
+            formations.MoveInFormation(hitPoint);
         }
     }
 
@@ -147,7 +147,7 @@ public class PlayerSelectionController : NetworkBehaviour
                 hitPoint = hit.point;
             }
 
-            formations.GhostFormation(hit.point);
+            formations.GhostFormation(hitPoint);
         }
     }
 
