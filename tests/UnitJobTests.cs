@@ -31,6 +31,24 @@ public class UnitJobTests
     }
 
     [Fact]
+    public void AUnitWhoseTargetFallsBeforeItsFirstShotTurnsToTheNextOne()
+    {
+        Unit opponent = Play.Own<Unit>(false).OrderBy(u => u.transform.position.x).First();
+        Play.Run(Play.Box(790, 520, 870, 560));
+        Play.Run(Play.MouseAt(new Vector3(14, 0, 10)));
+        Play.Run(Play.Click("rightButton"));
+        for (int i = 0; i < 300 && !opponent.isAttacking; i++)
+            Engine.Step();
+        Unit first = opponent.attackingUnit;
+        first.health.Value = 0; // another unit's shot lands first
+
+        Play.Run("wait 2");
+        Assert.True(first.unitIsDead.Value);
+        Assert.False(opponent.attackingUnit.unitIsDead.Value);
+        Assert.Equal("Attack", opponent.animator.playing);
+    }
+
+    [Fact]
     public void AttackMoveStopsToFightOnTheWayThenWalksOn()
     {
         Play.Run(Play.Box(700, 500, 900, 600));

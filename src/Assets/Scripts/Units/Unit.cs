@@ -151,15 +151,13 @@ public class Unit : NetworkBehaviour
                     if (isAttacking)
                     {
                         transform.LookAt(attackingUnit.transform);
-                        if(attackTick != null)
+                        if (unitsInRange.Count <= 0 || agent.isStopped == false || attackingUnit.unitIsDead.Value)
                         {
-                            if (unitsInRange.Count <= 0 || agent.isStopped == false || attackingUnit.unitIsDead.Value)
-                            {
-                                isAttacking = false;
+                            isAttacking = false;
+                            if(attackTick != null)
                                 StopCoroutine(attackTick);
-                                attackTick = null;
-                                return;
-                            }
+                            attackTick = null;
+                            return;
                         }
 
                         if (attackingUnit != null && attackTick == null && agent.isStopped && !attackingUnit.unitIsDead.Value)
