@@ -125,6 +125,7 @@ namespace UnityEngine
         internal void DestroyNow()
         {
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
+            foreach (Behaviour b in components.OfType<Behaviour>().Where(b => !b.destroyed)) b.Destroying(activeInHierarchy);
             destroyed = true;
             foreach (Component c in components) c.destroyed = true;
             transform.parent = null;
@@ -137,8 +138,15 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        // As in Unity, a destroyed component can no longer reach its object's components.
+        public T GetComponent<T>() => destroyed ? throw new MissingReferenceException($"The {GetType().Name} has been destroyed") : gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<T>() is T found) return found;
+            return default;
+        }
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
     }
@@ -192,6 +200,12 @@ namespace UnityEngine
         {
             if (!awoken) { awoken = true; Call("Awake"); }
             if (enabledSelf) Call("OnEnable");
+        }
+
+        internal void Destroying(bool active)
+        {
+            if (active && enabledSelf) Call("OnDisable");
+            if (awoken) Call("OnDestroy");
         }
 
         // Calls a message such as Update, private or inherited, as Unity does; an error is printed and play goes on.
@@ -327,6 +341,11 @@ namespace UnityEngine
             prefabs[path] = prefab;
             return prefab;
         }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public static class Debug

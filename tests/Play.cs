@@ -10,16 +10,17 @@ using Object = UnityEngine.Object;
 // Plays the example's scene through its commands, as a user at the keyboard would.
 static class Play
 {
-    // Runs the commands; returns what was printed meanwhile (sounds, log lines).
+    // Runs the commands; returns what was printed meanwhile (sounds, log lines, errors).
     public static string Run(params string[] commands) => Printed(() => { foreach (string c in commands) Example.Do(c); });
 
     public static string Printed(Action act)
     {
-        TextWriter screen = Console.Out;
+        TextWriter screen = Console.Out, errors = Console.Error;
         StringWriter printed = new StringWriter();
         Console.SetOut(printed);
+        Console.SetError(printed);
         try { act(); }
-        finally { Console.SetOut(screen); }
+        finally { Console.SetOut(screen); Console.SetError(errors); }
         return printed.ToString();
     }
 

@@ -41,6 +41,28 @@ public class PlayerJobTests
     }
 
     [Fact]
+    public void AClientThatJoinsAndLeavesTakesNoneOfTheHostsCameraHudOrControls()
+    {
+        PlayerCamera own = PlayerCamera.instance;
+        GameObject client = (GameObject)Object.Instantiate(NetworkManager.Singleton.NetworkConfig.PlayerPrefab);
+        client.GetComponent<NetworkObject>().SpawnAsPlayerObject(1);
+        Play.Run("wait 1");
+        Assert.Equal(own, PlayerCamera.instance);
+        Assert.False(client.GetComponent<Camera>().enabled);
+
+        Play.Run(Play.Box(700, 400, 900, 600));
+        Assert.Equal(own.GetComponentInChildren<UI_PlayerHUD>(), UI_PlayerHUD.instance);
+        Play.Run(Play.Click("a"));
+        Play.Run(Play.Click("rightButton"));
+        Assert.All(Play.Selected, u => Assert.True(u.aMoveInProgress));
+
+        client.GetComponent<NetworkObject>().Despawn();
+        string printed = Play.Run("press upArrow", "wait 1", "release upArrow", "press rightButton", "release rightButton");
+        Assert.True(own.transform.position.z > 10);
+        Assert.DoesNotContain("Exception", printed);
+    }
+
+    [Fact]
     public void BoxSelectsOnlyOwnUnitsAndEscapeDeselectsForGood()
     {
         Play.Run(Play.Box(10, 10, 1900, 1000));

@@ -20,7 +20,7 @@ public class FormationsController : MonoBehaviour
         // Buttons let go: the units take the places of the markers
         if (inFormationMode && !(Input.GetKey(KeyCode.Mouse0) && Input.GetKey(KeyCode.Mouse1)))
         {
-            List<Unit> units = PlayerSelectionController.instance.selectedUnits;
+            List<Unit> units = GetComponent<PlayerSelectionController>().selectedUnits;
             for (int i = 0; i < markers.Count; i++)
             {
                 if (i < units.Count)
@@ -38,7 +38,7 @@ public class FormationsController : MonoBehaviour
     // Sends each selected unit to its own place in a square around point
     public void MoveInFormation(Vector3 point)
     {
-        List<Unit> units = PlayerSelectionController.instance.selectedUnits;
+        List<Unit> units = GetComponent<PlayerSelectionController>().selectedUnits;
         int columns = Mathf.CeilToInt(Mathf.Sqrt(units.Count));
 
         for (int i = 0; i < units.Count; i++)
@@ -55,7 +55,7 @@ public class FormationsController : MonoBehaviour
         {
             inFormationMode = true;
             startPoint = point;
-            foreach (Unit unit in PlayerSelectionController.instance.selectedUnits)
+            foreach (Unit unit in GetComponent<PlayerSelectionController>().selectedUnits)
             {
                 markers.Add(Instantiate(markerPrefab));
             }

@@ -40,7 +40,7 @@ public class PlayerCamera : NetworkBehaviour
         // Start Loop
         while (loop)
         {
-            if ((IsLocalPlayer && NetworkManager.Singleton.IsConnectedClient) || IsHost)
+            if (IsLocalPlayer && (NetworkManager.Singleton.IsConnectedClient || IsHost))
             {
                 instance = this;
                 Cursor.visible = true;

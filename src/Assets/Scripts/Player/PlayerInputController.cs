@@ -87,11 +87,31 @@ public class PlayerInputController : NetworkBehaviour
 
     private void OnDisable()
     {
+        // The asset is shared: another player's object going must not switch off this player's controls
+        if (!IsLocalPlayer) { return; }
+
         input.FindActionMap("Player Debug").Disable();
         input.FindActionMap("Player Camera").Disable();
         input.FindActionMap("Player Selection Controller").Disable();
         input.FindActionMap("Player Units and Buildings").Disable();
         input.FindActionMap("Player Production Tab").Disable();
+    }
+
+    private void OnDestroy()
+    {
+        input.FindActionMap("Player Camera").FindAction("Toggle Camera Mouse Movement").performed -= playerCamera.ToggleMouseMovement;
+
+        input.FindActionMap("Player Selection Controller").FindAction("Move").performed -= selectionController.UnitMove;
+        input.FindActionMap("Player Selection Controller").FindAction("Deselect").performed -= selectionController.DeselectEverything;
+        input.FindActionMap("Player Selection Controller").FindAction("Select").performed -= selectionController.SingleSelect;
+
+        input.FindActionMap("Player Units and Buildings").FindAction("Use Ability").performed -= UnitAbility;
+        input.FindActionMap("Player Units and Buildings").FindAction("Attack Move").performed -= UnitAttackMove;
+
+        input.FindActionMap("Player Debug").FindAction("Toggle Friendly Fire").performed -= ToggleFriendlyFire;
+
+        input.FindActionMap("Player Production Tab").FindAction("Left Click UI").performed -= PTabLeftClick;
+        input.FindActionMap("Player Production Tab").FindAction("Right Click UI").performed -= PTabRightClick;
     }
 
     //--------------------------------------------------------------------------

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Unity.Netcode;
 using UnityEngine.UI;
 
 public class UI_PlayerHUD : MonoBehaviour
@@ -14,9 +15,13 @@ public class UI_PlayerHUD : MonoBehaviour
 
     //--------------------------------------------------------------------------
 
-    private void Awake()
+    private void Start()
     {
-        instance = this;
+        // Every player's object has a HUD; only the local player's is this machine's
+        if (GetComponentInParent<NetworkObject>().IsLocalPlayer)
+        {
+            instance = this;
+        }
     }
 
     public void InitSelectedUI(Unit unit, Building building, bool showAbility)
