@@ -30,9 +30,10 @@ public class Rpcs : NetworkBehaviour
 	[ServerRpc(RequireOwnership = false)]
 	private void SpawnUnitServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, ulong clientid, ServerRpcParams rpcParams = default)
 	{
-		if(Resources.Load("Units/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+		Object prefab = Resources.Load("Units/" + prefabName);
+		if(prefab == null || !IsOwnRequest(assignedHwid, rpcParams))
 			return;
-		GameObject obj = Instantiate(Resources.Load("Units/" + prefabName), position, rotation) as GameObject;
+		GameObject obj = Instantiate(prefab, position, rotation) as GameObject;
 		obj.GetComponent<NavMeshAgent>().Warp(position);
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
 		if(!nwObj.IsSpawned)
@@ -95,9 +96,10 @@ public class Rpcs : NetworkBehaviour
 	[ServerRpc(RequireOwnership = false)]
 	private void SpawnBuildingServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, bool enableAnimator, ServerRpcParams rpcParams = default)
 	{
-		if(Resources.Load("Buildings/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+		Object prefab = Resources.Load("Buildings/" + prefabName);
+		if(prefab == null || !IsOwnRequest(assignedHwid, rpcParams))
 			return;
-		GameObject obj = Instantiate(Resources.Load("Buildings/" + prefabName), position, rotation) as GameObject;
+		GameObject obj = Instantiate(prefab, position, rotation) as GameObject;
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
 		if(!nwObj.IsSpawned)
 		{
@@ -151,9 +153,10 @@ public class Rpcs : NetworkBehaviour
 	[ServerRpc(RequireOwnership = false)]
 	private void SpawnOtherServerRpc(string prefabName, string assignedHwid, Vector3 position, Quaternion rotation, Color32 color, bool playBackwardsAnimation, ServerRpcParams rpcParams = default)
 	{
-		if(Resources.Load("Other/" + prefabName) == null || !IsOwnRequest(assignedHwid, rpcParams))
+		Object prefab = Resources.Load("Other/" + prefabName);
+		if(prefab == null || !IsOwnRequest(assignedHwid, rpcParams))
 			return;
-		GameObject obj = Instantiate(Resources.Load("Other/" + prefabName)) as GameObject;
+		GameObject obj = Instantiate(prefab) as GameObject;
 		NetworkObject nwObj = obj.GetComponent<NetworkObject>();
 		if(!nwObj.IsSpawned)
 		{
