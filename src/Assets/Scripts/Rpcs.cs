@@ -53,7 +53,7 @@ public class Rpcs : NetworkBehaviour
 		SpawnUnitClientRpc(nwObj.NetworkObjectId);
 
 		List<ulong> global = new List<ulong>();
-		if (clientid != 0)
+		if (clientid != NetworkManager.ServerClientId)
 			global.Add(clientid);
 		ClientRpcParams cr = new ClientRpcParams   
 		{
