@@ -52,17 +52,17 @@ public class Rpcs : NetworkBehaviour
 		unit.SyncPositonServerRpc(position);
 		SpawnUnitClientRpc(nwObj.NetworkObjectId);
 
-		List<ulong> global = new List<ulong>();
+		List<ulong> targetClientIds = new List<ulong>();
 		if (clientid != NetworkManager.ServerClientId)
-			global.Add(clientid);
+			targetClientIds.Add(clientid);
 		ClientRpcParams cr = new ClientRpcParams   
 		{
 			Send = new ClientRpcSendParams
 			{
-				TargetClientIds = global
+				TargetClientIds = targetClientIds
 			}
 		};
-		SpawnUnitLClientRpc(nwObj.NetworkObjectId, cr);
+		SpawnUnitLocalClientRpc(nwObj.NetworkObjectId, cr);
 		AudioSource source = nwObj.GetComponent<AudioSource>();
 		source.clip = unit.created;
 		source.Play();
@@ -77,7 +77,7 @@ public class Rpcs : NetworkBehaviour
 		}
 	}
 	[ClientRpc]
-	private void SpawnUnitLClientRpc(ulong networkid, ClientRpcParams clientRpcParams = default)
+	private void SpawnUnitLocalClientRpc(ulong networkid, ClientRpcParams clientRpcParams = default)
 	{
 		var nwObj = NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid];
 		Unit unit = nwObj.GetComponent<Unit>();
