@@ -49,7 +49,7 @@ public class Rpcs : NetworkBehaviour
 
 		var unit = obj.GetComponent<Unit>();
 		unit.assignedHwid.Value = assignedHwid;
-		unit.SyncPositonServerRpc(position);
+		unit.SyncPositionServerRpc(position);
 		SpawnUnitClientRpc(nwObj.NetworkObjectId);
 
 		List<ulong> targetClientIds = new List<ulong>();

@@ -70,7 +70,7 @@ public class Unit : NetworkBehaviour
             Rpcs.SetColor(NetworkObjectId, Player.instance.playerColor.Value);
         }
 
-        SyncPositonServerRpc(transform.position);
+        SyncPositionServerRpc(transform.position);
     }
 
     // Update is called once per frame
@@ -298,7 +298,7 @@ public class Unit : NetworkBehaviour
     }
 
     [ServerRpc(RequireOwnership =false)]
-    public void SyncPositonServerRpc(Vector3 position)
+    public void SyncPositionServerRpc(Vector3 position)
     {
         agent.Warp(position);
         SyncPositionClientRpc(position);
