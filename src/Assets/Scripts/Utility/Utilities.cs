@@ -15,9 +15,9 @@ public static class Utilities
 
         for(int i = 0; i < length; i++)
         {
-            string str = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
-            int num = Random.Range(0, str.Length);
-            s += str[num];
+            string characters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+            int index = Random.Range(0, characters.Length);
+            s += characters[index];
         }
 
         return s;
