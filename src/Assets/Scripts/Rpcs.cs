@@ -273,8 +273,9 @@ public class Rpcs : NetworkBehaviour
 	[ServerRpc(RequireOwnership = false)]
 	private void DespawnObjectServerRpc(ulong networkid, ServerRpcParams rpcParams = default)
 	{
-		if(NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid].OwnerClientId == rpcParams.Receive.SenderClientId)
-			NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid].Despawn();
+		var nwObj = NetworkManager.Singleton.SpawnManager.SpawnedObjects[networkid];
+		if(nwObj.OwnerClientId == rpcParams.Receive.SenderClientId)
+			nwObj.Despawn();
 	}
 
 	// The server spawns for anyone, a client only for itself
